@@ -15,6 +15,12 @@ namespace XSapp_WPF
         /// </summary>
         private System.Threading.Mutex mutex = null;
 
+        [STAThread]
+        public static void Main()
+        {
+            new App().Run();
+        }
+
         public App()
         {
             // Named after the process, so only copies running under the same executable name in
