@@ -38,9 +38,8 @@ namespace XSapp_WPF
 
             try
             {
-                // Relative path, so it is checked against the current working directory on every
-                // unhandled UI exception.
-                if (!System.IO.File.Exists(@"Microsoft.Speech.dll"))
+                // Checked in the program's own folder, whatever the current working directory.
+                if (!System.IO.File.Exists(System.IO.Path.Combine(AppContext.BaseDirectory, "Microsoft.Speech.dll")))
                 {
                     throw new System.IO.FileNotFoundException("필수 음성인식 런타임이 설치되어 있지 않습니다. 설치 후 다시 시도하십시오.");
                 }

@@ -85,7 +85,7 @@ namespace XSapp_WPF
             if (HasDefaultDevice(DataFlow.Capture))
             {
                 using var device = enumerator.GetDefaultAudioEndpoint(DataFlow.Capture, Role.Communications);
-                return GetDefaultDeviceName(DataFlow.Capture);
+                return device.FriendlyName;
             }
             else
             {
@@ -113,7 +113,7 @@ namespace XSapp_WPF
             using var enumerator = new MMDeviceEnumerator();
             try
             {
-                enumerator.GetDefaultAudioEndpoint(dataFlow, Role.Multimedia);
+                enumerator.GetDefaultAudioEndpoint(dataFlow, Role.Multimedia).Dispose();
                 return true;
             }
             catch (Exception)

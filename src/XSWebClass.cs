@@ -364,8 +364,8 @@ namespace XSapp_WPF
 
         public void SrStop()
         {
-            sre.UnloadAllGrammars();
-            sre.RecognizeAsyncStop();
+            sre?.UnloadAllGrammars();
+            sre?.RecognizeAsyncStop();
 
             // Reported at once, before the engine raises RecognizeCompleted.
             JsFunction("xs_event('speech_state', 'stop')");
