@@ -48,7 +48,6 @@ namespace Microsoft.Speech.Recognition
 
         public int MaxAlternates
         {
-            get => engine.MaxAlternates;
             set => engine.MaxAlternates = value;
         }
 
@@ -75,7 +74,6 @@ namespace Microsoft.Speech.Recognition
 
         public CultureInfo Culture
         {
-            get => builder.Culture;
             set => builder.Culture = value;
         }
 
