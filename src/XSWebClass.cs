@@ -21,7 +21,7 @@ namespace XSapp_WPF
     public class XSWebClass
     {
         /// <summary>
-        /// Null until SrInit creates it; only SrSetThreshord checks for null before use.
+        /// Null until SrInit creates it; only SrStop and SrSetThreshord check for null before use.
         /// </summary>
         public SpeechRecognitionEngine sre;
         public WebView2 iwebView;
