@@ -68,7 +68,6 @@ namespace XSapp_WPF
         {
             if (HasDefaultDevice(DataFlow.Render))
             {
-                using var device = enumerator.GetDefaultAudioEndpoint(DataFlow.Render, Role.Multimedia);
                 return GetDefaultDeviceName(DataFlow.Render);
             }
             else
